@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using hqclv;
 
 namespace GalneNex
 {
@@ -20,9 +21,9 @@ namespace GalneNex
         /// The error's Message and jhsuk become the WebException message and status, with the error
         /// as inner exception.
         /// </summary>
-        public static WebException ToWebException(vhucl exception, WebResponse response)
+        public static WebException ToWebException(HttpException exception, WebResponse response)
         {
-            return new WebException(exception.Message, exception, (WebExceptionStatus)exception.jhsuk, response);
+            return new WebException(exception.Message, exception, (WebExceptionStatus)exception.HttpStatus, response);
         }
 
         public static string GetConnectionKey(Uri uri, NetworkCredential credential)

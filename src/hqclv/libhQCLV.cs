@@ -2,15 +2,10 @@ using System;
 using System.Net.Sockets;
 using Rebex;
 using Rebex.Net;
-using Rebex.Net.Servers;
 using Rebex.Security.Certificates;
-using Rebex.Diagnostics;
-using Rebex.IO.Streams;
-using Rebex.IO.Structures;
 using Rebex.Security;
 using Rebex.Security.Cryptography;
 using Rebex.Security.Cryptography.Pkcs;
-using Rebex.Security.Principal;
 namespace hqclv
 {
 	/// <summary>
@@ -171,7 +166,7 @@ namespace hqclv
 	/// Values are listed out of order; ordering comparisons follow the numbers, Low &lt; Medium
 	/// &lt; High.
 	/// </summary>
-	internal enum Priority : int
+	internal enum PriorityLevel : int
 	{
 		Low = 1,
 		High = 3,

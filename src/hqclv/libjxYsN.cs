@@ -1,9 +1,6 @@
 using System.Diagnostics;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Rebex.Diagnostics;
-using Rebex.IO.Streams;
-using Rebex.IO.Structures;
 using Rebex.Security.Cryptography;
 using Rebex.Security.Cryptography.Pkcs;
 using System;
@@ -11,15 +8,13 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Linq;
 using Rebex.Net;
-using Rebex.Net.Servers;
 using Rebex.Security.Certificates;
 using Rebex.Security;
-using Rebex.Security.Principal;
 namespace hqclv
 {
 	/// <summary>
 	/// Ready, Completion and Closed are tasks, so callers await connection state instead of
-	/// polling; Closed yields the ResultCode of the close.
+	/// polling; Closed yields the CodeNumber of the close.
 	/// </summary>
 	internal interface IConnection : rqixl, IReadableChannel, bweno, anzmu, kqhzb, System.IDisposable, upkue
 	{
@@ -27,7 +22,7 @@ namespace hqclv
 		int Id { get; }
 		System.Threading.Tasks.Task<rqixl> Ready { get;}
 		System.Threading.Tasks.Task Completion { get;}
-		System.Threading.Tasks.Task<ResultCode> Closed { get;}
+		System.Threading.Tasks.Task<CodeNumber> Closed { get;}
 		System.Threading.Tasks.Task SendAsync(gvhxn p0);
 	}
 
@@ -97,7 +92,7 @@ namespace hqclv
 	/// Transform maps an input buffer to an output buffer and returns an int, read as the number of
 	/// bytes produced.
 	/// </summary>
-	internal interface IRecordCipher : System.IDisposable
+	internal interface IRecordTransform : System.IDisposable
 	{
 
 		rehvq State { get;}
@@ -180,7 +175,7 @@ namespace hqclv
 	/// are expected in whole multiples of InputBlockSize. Set the key before the IV and before
 	/// transforming.
 	/// </summary>
-	internal interface IBlockCipher : System.IDisposable
+	internal interface IBlockTransform : System.IDisposable
 	{
 		int InputBlockSize { get;}
 		void SetKey(byte[] p0);
@@ -247,7 +242,7 @@ namespace hqclv
 		internal const int LongLength = 16;
 	}
 
-	internal enum ResultCode : int
+	internal enum CodeNumber : int
 	{
 		Code0 = 0,
 		Code1 = 1,

@@ -161,11 +161,11 @@ namespace hqclv {
         /// <param name="port">When this function returns, contains port.</param>
         /// <returns>Raw representation of the <see cref="System.Net.EndPoint"/>.</returns>
         /// <exception cref="System.NotSupportedException">When <paramref name="ep"/> does not contain a supported <see cref="System.Net.EndPoint"/>.</exception>
-        private static Byte[] SerializeEndPoint(EndPoint ep, out vrdap addressType, out UInt16 port) {
+        private static Byte[] SerializeEndPoint(EndPoint ep, out SocksAddressType addressType, out UInt16 port) {
             // With no endpoint the reply still needs an address field. An IPv4 type with the
             // all-zero address and port 0 keeps the reply at 10 bytes.
             if (ep == null) {
-                addressType = vrdap.ufsmn;
+                addressType = SocksAddressType.IPv4;
                 port = 0;
                 return IPAddress.Any.GetAddressBytes();
             }
@@ -175,7 +175,7 @@ namespace hqclv {
                 var addressBytes = ipep.Address.GetAddressBytes();
                 // Four address bytes mean IPv4. Any other length is reported as the IPv6 address
                 // type.
-                addressType = addressBytes.Length == 4 ? vrdap.ufsmn : vrdap.sjfcb;
+                addressType = addressBytes.Length == 4 ? SocksAddressType.IPv4 : SocksAddressType.IPv6;
                 port = (UInt16)ipep.Port;
                 return addressBytes;
             }
@@ -187,7 +187,7 @@ namespace hqclv {
                 var bytes = new byte[1 + dnsep.Host.Length];
                 bytes[0] = (byte)dnsep.Host.Length;
                 Encoding.ASCII.GetBytes(dnsep.Host, 0, dnsep.Host.Length, bytes, 1);
-                addressType = vrdap.augmr;
+                addressType = SocksAddressType.DomainName;
                 port = (UInt16)dnsep.Port;
                 return bytes;
             }
@@ -238,7 +238,7 @@ namespace hqclv {
         /// <param name="target">Endpoint of the target requested by the client.</param>
         /// <returns>Task</returns>
         private async Task ConnectAsync(EndPoint target) {
-            tqmav connectCallback = config.fpsqg;
+            SocketConnector connectCallback = config.fpsqg;
             gqvcv connectResult = null;
             if (connectCallback != null)
                 connectResult = await lxdrm.hgkey(connectCallback(target), false);
@@ -331,7 +331,7 @@ namespace hqclv {
         /// <param name="hostEndPoint">Endpoint to be added to the reply (e.g. address of proxy server).</param>
         /// <returns>Task performing the asynchronous send.</returns>
         private async Task SendReplyAsync(exagd rep, EndPoint hostEndPoint = null) {
-            vrdap endpBufType;
+            SocksAddressType endpBufType;
             UInt16 endpBufPort;
             byte[] endpBuf = SerializeEndPoint(hostEndPoint, out endpBufType, out endpBufPort);
             // Reply layout is VER, REP, RSV, ATYP, address, then a two-byte port, so six fixed
@@ -374,9 +374,9 @@ namespace hqclv {
             reader.uxjur(0, null);
 
             EndPoint endpoint;
-            vrdap addrType = reader.sipxu<vrdap>();
+            SocksAddressType addrType = reader.sipxu<SocksAddressType>();
             switch (addrType) {
-                case vrdap.ufsmn: {
+                case SocksAddressType.IPv4: {
                     // Six bytes cover four IPv4 address bytes and a two-byte port. The IPv6 case
                     // below needs 16 + 2 = 18 bytes.
                     await lxdrm.apxnt(reader.sgdug(6), false);
@@ -386,7 +386,7 @@ namespace hqclv {
                     break;
                 }
 
-                case vrdap.sjfcb: {
+                case SocksAddressType.IPv6: {
                     await lxdrm.apxnt(reader.sgdug(18), false);
                     var b2 = reader.hypwk(16);
                     var port2 = reader.upmpu();
@@ -394,7 +394,7 @@ namespace hqclv {
                     break;
                 }
 
-                case vrdap.augmr: {
+                case SocksAddressType.DomainName: {
                     byte hostLength = await lxdrm.hgkey(reader.lbngk(), false);
                     // The two extra bytes are the big-endian port that follows the host name.
                     await lxdrm.apxnt(reader.sgdug(hostLength + 2), false);
@@ -425,7 +425,7 @@ namespace hqclv {
         /// <param name="writer">Object allowing easy writing to protocol stream.</param>
         /// <param name="credentials">Callback verifying user name and password.</param>
         /// <returns>Task returning whether the client was authenticated.</returns>
-        private async Task<bool> AuthenticateAsync(zjupp reader, ornae writer, tmffb credentials)
+        private async Task<bool> AuthenticateAsync(zjupp reader, ornae writer, CredentialValidator credentials)
         {
             await lxdrm.apxnt(reader.sgdug(2), false);
             // The user name and password sub-negotiation has its own version byte, which must be

@@ -1,3 +1,5 @@
+using hqclv;
+
 namespace Rebex.Net
 {
 	/// <summary>

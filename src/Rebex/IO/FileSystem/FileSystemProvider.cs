@@ -8,7 +8,7 @@ namespace Rebex.IO.FileSystem
     /// Base class for file systems.
     /// </summary>
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Usage", "CA2215:DisposeMethodsShouldCallBaseClassDispose")]
-    public abstract class FileSystemProvider : ruryl, IDisposable
+    public abstract class FileSystemProvider : IServiceLocator, IDisposable
     {
         bool isDisposed;
 
@@ -17,7 +17,7 @@ namespace Rebex.IO.FileSystem
         /// hbqrd in order, and the first non-null answer wins. It returns null when nothing
         /// matches.
         /// </summary>
-        TInterface ruryl.xcdkg<TInterface>()
+        TInterface IServiceLocator.GetService<TInterface>()
         {
             var a = this as TInterface;
             if (a == null)
@@ -47,9 +47,9 @@ namespace Rebex.IO.FileSystem
         /// The base has no children, so the lookup and child disposal do nothing unless a derived
         /// class overrides this.
         /// </summary>
-        internal virtual IEnumerable<ruryl> hbqrd()
+        internal virtual IEnumerable<IServiceLocator> hbqrd()
         {
-            return new ruryl[0];
+            return new IServiceLocator[0];
         }
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace Rebex.IO.FileSystem
         TInterface FindInChildren<TInterface>()
         where TInterface : class
         {
-            foreach (ruryl child in hbqrd())
+            foreach (IServiceLocator child in hbqrd())
             {
-                var a = child.xcdkg<TInterface>();
+                var a = child.GetService<TInterface>();
                 if (a != null)
                 {
                     return a;
@@ -85,10 +85,10 @@ namespace Rebex.IO.FileSystem
 
         void DisposeChildren()
         {
-            foreach (ruryl child in hbqrd())
+            foreach (IServiceLocator child in hbqrd())
             {
                 // A child that yields null for IDisposable is skipped and left undisposed.
-                var a = child.xcdkg<IDisposable>();
+                var a = child.GetService<IDisposable>();
                 if (a != null)
                 {
                     a.Dispose();

@@ -8,7 +8,7 @@ namespace Rebex.IO.FileSystem
     /// <summary>
     /// Represents the content of the node.
     /// </summary>
-    public sealed class NodeContent : IDisposable, seqxv
+    public sealed class NodeContent : IDisposable, ISettingsSource
     {
         /// <summary>
         /// Fixed at construction.
@@ -160,7 +160,7 @@ namespace Rebex.IO.FileSystem
             isDisposed = true;
         }
 
-        fsmqy seqxv.bauhr
+        fsmqy ISettingsSource.Settings
         {
             get
             {

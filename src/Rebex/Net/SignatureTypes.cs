@@ -1,0 +1,89 @@
+using System;
+
+namespace Rebex.Net
+{
+	// Types named only in signatures of interfaces that nothing in this library implements or calls.
+
+	/// <summary>
+	/// One bit a named suite; bit 56 is left free for hqclv.TlsCipherSuiteSets.AdditionalSuite.
+	/// </summary>
+	[Flags]
+	public enum TlsCipherSuite : long
+	{
+		None = 0,
+		DHE_DSS_EXPORT1024_WITH_DES_CBC_SHA = 1L << 0,
+		DHE_DSS_EXPORT1024_WITH_RC4_56_SHA = 1L << 1,
+		DHE_DSS_EXPORT_WITH_DES40_CBC_SHA = 1L << 2,
+		DHE_DSS_WITH_3DES_EDE_CBC_SHA = 1L << 3,
+		DHE_DSS_WITH_AES_128_CBC_SHA = 1L << 4,
+		DHE_DSS_WITH_AES_128_CBC_SHA256 = 1L << 5,
+		DHE_DSS_WITH_AES_128_GCM_SHA256 = 1L << 6,
+		DHE_DSS_WITH_AES_256_CBC_SHA = 1L << 7,
+		DHE_DSS_WITH_AES_256_CBC_SHA256 = 1L << 8,
+		DHE_DSS_WITH_AES_256_GCM_SHA384 = 1L << 9,
+		DHE_DSS_WITH_DES_CBC_SHA = 1L << 10,
+		DHE_DSS_WITH_RC4_128_SHA = 1L << 11,
+		DHE_RSA_EXPORT_WITH_DES40_CBC_SHA = 1L << 12,
+		DHE_RSA_WITH_3DES_EDE_CBC_SHA = 1L << 13,
+		DHE_RSA_WITH_AES_128_CBC_SHA = 1L << 14,
+		DHE_RSA_WITH_AES_128_CBC_SHA256 = 1L << 15,
+		DHE_RSA_WITH_AES_128_GCM_SHA256 = 1L << 16,
+		DHE_RSA_WITH_AES_256_CBC_SHA = 1L << 17,
+		DHE_RSA_WITH_AES_256_CBC_SHA256 = 1L << 18,
+		DHE_RSA_WITH_AES_256_GCM_SHA384 = 1L << 19,
+		DHE_RSA_WITH_CHACHA20_POLY1305_SHA256 = 1L << 20,
+		DHE_RSA_WITH_DES_CBC_SHA = 1L << 21,
+		DH_anon_WITH_3DES_EDE_CBC_SHA = 1L << 22,
+		DH_anon_WITH_AES_128_CBC_SHA = 1L << 23,
+		DH_anon_WITH_AES_128_CBC_SHA256 = 1L << 24,
+		DH_anon_WITH_AES_256_CBC_SHA = 1L << 25,
+		DH_anon_WITH_AES_256_CBC_SHA256 = 1L << 26,
+		DH_anon_WITH_DES_CBC_SHA = 1L << 27,
+		DH_anon_WITH_RC4_128_MD5 = 1L << 28,
+		ECDHE_ECDSA_WITH_3DES_EDE_CBC_SHA = 1L << 29,
+		ECDHE_ECDSA_WITH_AES_128_CBC_SHA = 1L << 30,
+		ECDHE_ECDSA_WITH_AES_128_CBC_SHA256 = 1L << 31,
+		ECDHE_ECDSA_WITH_AES_128_GCM_SHA256 = 1L << 32,
+		ECDHE_ECDSA_WITH_AES_256_CBC_SHA = 1L << 33,
+		ECDHE_ECDSA_WITH_AES_256_CBC_SHA384 = 1L << 34,
+		ECDHE_ECDSA_WITH_AES_256_GCM_SHA384 = 1L << 35,
+		ECDHE_ECDSA_WITH_CHACHA20_POLY1305_SHA256 = 1L << 36,
+		ECDHE_ECDSA_WITH_RC4_128_SHA = 1L << 37,
+		ECDHE_RSA_WITH_3DES_EDE_CBC_SHA = 1L << 38,
+		ECDHE_RSA_WITH_AES_128_CBC_SHA = 1L << 39,
+		ECDHE_RSA_WITH_AES_128_CBC_SHA256 = 1L << 40,
+		ECDHE_RSA_WITH_AES_128_GCM_SHA256 = 1L << 41,
+		ECDHE_RSA_WITH_AES_256_CBC_SHA = 1L << 42,
+		ECDHE_RSA_WITH_AES_256_CBC_SHA384 = 1L << 43,
+		ECDHE_RSA_WITH_AES_256_GCM_SHA384 = 1L << 44,
+		ECDHE_RSA_WITH_CHACHA20_POLY1305_SHA256 = 1L << 45,
+		ECDHE_RSA_WITH_RC4_128_SHA = 1L << 46,
+		RSA_EXPORT1024_WITH_DES_CBC_SHA = 1L << 47,
+		RSA_EXPORT1024_WITH_RC4_56_SHA = 1L << 48,
+		RSA_EXPORT_WITH_DES40_CBC_SHA = 1L << 49,
+		RSA_EXPORT_WITH_RC2_CBC_40_MD5 = 1L << 50,
+		RSA_EXPORT_WITH_RC4_40_MD5 = 1L << 51,
+		RSA_WITH_3DES_EDE_CBC_SHA = 1L << 52,
+		RSA_WITH_AES_128_CBC_SHA = 1L << 53,
+		RSA_WITH_AES_128_CBC_SHA256 = 1L << 54,
+		RSA_WITH_AES_128_GCM_SHA256 = 1L << 55,
+		RSA_WITH_AES_256_CBC_SHA = 1L << 57,
+		RSA_WITH_AES_256_CBC_SHA256 = 1L << 58,
+		RSA_WITH_AES_256_GCM_SHA384 = 1L << 59,
+		RSA_WITH_DES_CBC_SHA = 1L << 60,
+		RSA_WITH_RC4_128_MD5 = 1L << 61,
+		RSA_WITH_RC4_128_SHA = 1L << 62,
+	}
+
+	public class TlsCipher { }
+	public enum TlsCompressionMethod { }
+	public enum TlsConnectionEnd { }
+	public class TlsDebugEventArgs : EventArgs { }
+	public enum TlsDebugLevel { }
+	public class SocketInformation { }
+	public enum SocketSelectMode { }
+	public enum SocketState { }
+	[Flags]
+	public enum SshOptions { }
+	public enum SshChannelExtendedDataMode { }
+}
