@@ -249,7 +249,7 @@ namespace Rebex.IO.FileSystem
             {
                 // Disposes whatever stream is held at the time, which in ReadOnly mode is the
                 // wrapper.
-                streamHolder.ysvoh.Dispose();
+                streamHolder?.ysvoh.Dispose();
             }
         }
 

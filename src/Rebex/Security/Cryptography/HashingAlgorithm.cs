@@ -11,7 +11,7 @@ namespace Rebex.Security.Cryptography
 		SHA384 = 3
 	}
 
-	internal static class HashingAlgorithm
+	internal class HashingAlgorithm
 	{
 		public static byte[] ComputeHash(HashingAlgorithmId algorithm, byte[] data)
 		{

@@ -1,0 +1,16 @@
+using System;
+using System.Globalization;
+
+namespace Rebex.Net
+{
+	/// <summary>
+	/// Culture-invariant text formatting.
+	/// </summary>
+	internal static class StringUtil
+	{
+		public static string Format(string format, object[] args)
+		{
+			return string.Format(CultureInfo.InvariantCulture, format, args);
+		}
+	}
+}
