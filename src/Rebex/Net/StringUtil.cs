@@ -1,5 +1,4 @@
-using System;
-using System.Globalization;
+using hqclv;
 
 namespace Rebex.Net
 {
@@ -10,7 +9,7 @@ namespace Rebex.Net
 	{
 		public static string Format(string format, object[] args)
 		{
-			return string.Format(CultureInfo.InvariantCulture, format, args);
+			return vcsjx.zqzqm(format, args);
 		}
 	}
 }
