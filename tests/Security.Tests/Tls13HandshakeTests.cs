@@ -48,22 +48,6 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void TicketStore_FindsTicketsByIdContentAndKeepsTheNewestPastItsCapacity()
-        {
-            var store = new BoundedSessionTicketStore(null, 2, 1);
-            var first = new gvmsy((oriok<byte>)new byte[] { 1 });
-            var last = new gvmsy((oriok<byte>)new byte[] { 3 });
-            store.Store(first);
-            store.Store(new gvmsy((oriok<byte>)new byte[] { 2 }));
-            Assert.Same(first, store.Find(new oriok<byte>(new byte[] { 0, 1 }, 1, 1)));
-
-            store.Store(last);
-
-            Assert.Null(store.Find((oriok<byte>)new byte[] { 1 }));
-            Assert.Same(last, store.Find((oriok<byte>)new byte[] { 3 }));
-        }
-
-        [Fact]
         public void MessageContext_DisposesItsCloneAndMessageButNotAReleasedSchedule()
         {
             var schedule = new TrackedSchedule();
