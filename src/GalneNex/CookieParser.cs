@@ -259,9 +259,10 @@ namespace GalneNex
             {
                 return null;
             }
-            Cookie cookie = new Cookie(name, value);
+            Cookie cookie;
             try
             {
+                cookie = new Cookie(name, value);
                 for (int i = 1; i < array.Length; i++)
                 {
                     SplitPair(array[i], out var key, out var attributeValue, out var hasValue);
@@ -362,6 +363,11 @@ namespace GalneNex
             while (tokenizer.Current != Tokenizer.Eof)
             {
                 string name = tokenizer.ReadToken(Tokenizer.NameDelimiters, true, false);
+                if (name == null)
+                {
+                    // An unclosed quote rejects the whole header.
+                    return null;
+                }
                 switch (tokenizer.Current)
                 {
                     case Tokenizer.Eof:
@@ -375,6 +381,10 @@ namespace GalneNex
                         {
                             tokenizer.Read();
                             string value = tokenizer.ReadToken(Tokenizer.ValueDelimiters, true, false);
+                            if (value == null)
+                            {
+                                return null;
+                            }
                             if (tokenizer.Current == ';')
                             {
                                 tokenizer.Read();

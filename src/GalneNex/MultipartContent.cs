@@ -25,8 +25,8 @@ namespace GalneNex
         public MultipartContent(string boundary)
         {
             _boundary = boundary;
-            // The header carries the boundary exactly as given. ToString writes the same string
-            // before the first part and after each part.
+            // The header carries the boundary exactly as given. ToString writes it after two dashes
+            // before the first part and after each part, and closes the body with two more dashes.
             ContentType = "multipart/form-data; boundary=" + _boundary;
         }
 
@@ -45,7 +45,7 @@ namespace GalneNex
             }
             this.Add(new KeyValuePair<string, object>(name, value));
             // Every call re-encodes the whole body, so adding n fields costs n full rebuilds.
-            this.Content = Encoding.UTF8.GetBytes(this.ToString());
+            this.Content = Encoding.Latin1.GetBytes(this.ToString());
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace GalneNex
             }
             FileContent fileItem = this.PathToFileContent(fileName, contentType);
             this.Add(new KeyValuePair<string, object>(name, fileItem));
-            this.Content = Encoding.UTF8.GetBytes(this.ToString());
+            this.Content = Encoding.Latin1.GetBytes(this.ToString());
         }
 
         private FileContent PathToFileContent(string path, string contentType)
@@ -83,13 +83,15 @@ namespace GalneNex
         }
 
         /// <summary>
-        /// Layout: boundary, then for each named entry a newline, headers, a blank line, the value,
-        /// a newline and the boundary. Entries with an empty key are skipped.
+        /// Layout: two dashes and the boundary, then for each named entry CRLF, headers, a blank
+        /// line, the value, CRLF, two dashes and the boundary; two dashes close the body. Entries
+        /// with an empty key are skipped. Each character is one byte of the body: text as UTF-8,
+        /// file contents as they are.
         /// </summary>
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(_boundary);
+            sb.Append("--" + _boundary);
             foreach (KeyValuePair<string, object> kv in this)
             {
                 if (!string.IsNullOrEmpty(kv.Key))
@@ -97,29 +99,35 @@ namespace GalneNex
                     if (kv.Value is FileContent)
                     {
                         FileContent value = (FileContent)kv.Value;
-                        sb.Append(Environment.NewLine);
-                        sb.Append("Content-Disposition: form-data; name=\"" + kv.Key + "\"; filename=\"" + value.FileName + "\"");
-                        sb.Append(Environment.NewLine);
+                        sb.Append("\r\n");
+                        sb.Append(ToByteString("Content-Disposition: form-data; name=\"" + kv.Key + "\"; filename=\"" + value.FileName + "\""));
+                        sb.Append("\r\n");
                         sb.Append("Content-Type: " + value.ContentType);
-                        sb.Append(Environment.NewLine);
-                        sb.Append(Environment.NewLine);
-                        sb.Append(Encoding.UTF8.GetString(value.Content));
-                        sb.Append(Environment.NewLine);
-                        sb.Append(_boundary);
+                        sb.Append("\r\n");
+                        sb.Append("\r\n");
+                        sb.Append(Encoding.Latin1.GetString(value.Content));
+                        sb.Append("\r\n");
+                        sb.Append("--" + _boundary);
                     }
                     else
                     {
-                        sb.Append(Environment.NewLine);
-                        sb.Append("Content-Disposition: form-data; name=\"" + kv.Key + "\"");
-                        sb.Append(Environment.NewLine);
-                        sb.Append(Environment.NewLine);
-                        sb.Append(kv.Value);
-                        sb.Append(Environment.NewLine);
-                        sb.Append(_boundary);
+                        sb.Append("\r\n");
+                        sb.Append(ToByteString("Content-Disposition: form-data; name=\"" + kv.Key + "\""));
+                        sb.Append("\r\n");
+                        sb.Append("\r\n");
+                        sb.Append(ToByteString(Convert.ToString(kv.Value)));
+                        sb.Append("\r\n");
+                        sb.Append("--" + _boundary);
                     }
                 }
             }
+            sb.Append("--");
             return sb.ToString();
+        }
+
+        private static string ToByteString(string text)
+        {
+            return Encoding.Latin1.GetString(Encoding.UTF8.GetBytes(text));
         }
 
     }

@@ -12,7 +12,7 @@ namespace GalneNex
     public class StringContent : HttpContent
     {
         /// <summary>
-        /// Chooses whether ToString encodes or decodes the joined text.
+        /// Chooses whether ToString URL-encodes each name and value.
         /// </summary>
         bool _encode = false;
 
@@ -89,9 +89,9 @@ namespace GalneNex
             {
                 if (!string.IsNullOrEmpty(kv.Key))
                 {
-                    sb.Append(kv.Key);
+                    sb.Append(_encode ? Utils.UrlEncode(kv.Key) : kv.Key);
                     sb.Append('=');
-                    sb.Append(kv.Value);
+                    sb.Append(_encode ? Utils.UrlEncode(kv.Value.ToString()) : kv.Value);
                     sb.Append('&');
                 }
             }
@@ -99,8 +99,7 @@ namespace GalneNex
             {
                 sb.Remove(sb.Length - 1, 1);
             }
-            // Applied to the whole joined text, separators included, not to each value alone.
-            return _encode ? Utils.UrlEncode(sb.ToString()) : Utils.UrlDecode(sb.ToString());
+            return sb.ToString();
         }
     }
 }

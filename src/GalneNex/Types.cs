@@ -42,10 +42,5 @@ namespace GalneNex
         {
             return WebUtility.UrlEncode(text);
         }
-
-        public static string UrlDecode(string text)
-        {
-            return WebUtility.UrlDecode(text);
-        }
     }
 }

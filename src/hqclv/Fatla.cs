@@ -41,7 +41,7 @@ namespace hqclv
                            { new StateMessageKey(mxtxm.zouaj, mdkdr.sqqzy), new List<mxtxm> { mxtxm.zouaj, mxtxm.nswqy } },
                            { new StateMessageKey(mxtxm.zouaj, mdkdr.drjxd), new List<mxtxm> { mxtxm.xhxdi, mxtxm.zouaj, mxtxm.nswqy } },
                            { new StateMessageKey(mxtxm.zouaj, mdkdr.geiyk), new List<mxtxm> { mxtxm.zouaj, mxtxm.nswqy } },
-                           { new StateMessageKey(mxtxm.xhxdi, mdkdr.sqqzy), new List<mxtxm> { mxtxm.zouaj, mxtxm.sqbzo, mxtxm.zouaj, mxtxm.nswqy } },
+                           { new StateMessageKey(mxtxm.xhxdi, mdkdr.sqqzy), new List<mxtxm> { mxtxm.xhxdi, mxtxm.sqbzo, mxtxm.zouaj, mxtxm.nswqy } },
                            { new StateMessageKey(mxtxm.sqbzo, mdkdr.sqqzy), new List<mxtxm> { mxtxm.sqbzo, mxtxm.nswqy } },
                            { new StateMessageKey(mxtxm.sqbzo, mdkdr.svuwi), new List<mxtxm> { mxtxm.vuifb, mxtxm.sbglh, mxtxm.nswqy } },
                            { new StateMessageKey(mxtxm.sbglh, mdkdr.sqqzy), new List<mxtxm> { mxtxm.sbglh, mxtxm.nswqy } },

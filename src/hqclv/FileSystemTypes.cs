@@ -33,12 +33,14 @@ namespace hqclv
 				this.value = value;
 		}
 
-		public void twroj(T value, Func<T, T, bool> predicate)
+		public bool twroj(T value, Func<T, T, bool> predicate)
 		{
 			lock (sync)
 			{
-				if (predicate(this.value, value))
-					this.value = value;
+				if (!predicate(this.value, value))
+					return false;
+				this.value = value;
+				return true;
 			}
 		}
 

@@ -24,10 +24,13 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void ParseSetCookie_AttributeThatFailsToParseGivesNull()
+        public void ParseSetCookie_TextThatFailsToParseGivesNull()
         {
             int[] ports;
             Assert.Null(CookieParser.ParseSetCookie("a=1; Max-Age=soon", out ports));
+            Assert.Null(CookieParser.ParseSetCookie("a=1; \"Path=/", out ports));
+            Assert.Null(CookieParser.ParseSetCookie("a=\"x; Path=/", out ports));
+            Assert.Null(CookieParser.ParseSetCookie("$a=1", out ports));
         }
 
         [Fact]

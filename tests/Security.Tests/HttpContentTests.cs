@@ -46,34 +46,35 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void StringContent_EncodeFlagChoosesUrlEncodingOrDecoding()
+        public void StringContent_EncodeFlagChoosesWhetherEachNameAndValueIsUrlEncoded()
         {
             StringContent encoded = new StringContent("", true);
             encoded["q"] = "a b&c";
-            StringContent decoded = new StringContent("", false);
-            decoded["q"] = "a%20b";
+            encoded["r s"] = "=";
+            StringContent plain = new StringContent("", false);
+            plain["q"] = "a%20b+c";
 
-            Assert.Equal("q%3Da+b%26c", encoded.ToString());
-            Assert.Equal("q=a b", decoded.ToString());
+            Assert.Equal("q=a+b%26c&r+s=%3D", encoded.ToString());
+            Assert.Equal("q=a%20b+c", plain.ToString());
         }
 
         [Fact]
         public void MultipartContent_LaysOutFieldsAndFile()
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("n") + ".txt");
-            File.WriteAllText(path, "file body");
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("n") + ".bin");
+            byte[] file = { 0xFF, 0x00, 0x80 };
+            File.WriteAllBytes(path, file);
             try
             {
                 MultipartContent content = new MultipartContent("BND");
-                content.AddParam("field", "value");
-                content.AddParam("upload", path, "text/plain");
+                content.AddParam("field", "v\u00e4lue");
+                content.AddParam("upload", path, "application/octet-stream");
 
-                string nl = Environment.NewLine;
-                string expected = "BND" + nl + "Content-Disposition: form-data; name=\"field\"" + nl + nl + "value" + nl + "BND"
-                    + nl + "Content-Disposition: form-data; name=\"upload\"; filename=\"" + Path.GetFileName(path) + "\"" + nl
-                    + "Content-Type: text/plain" + nl + nl + "file body" + nl + "BND";
+                byte[] expected = Encoding.UTF8.GetBytes("--BND\r\nContent-Disposition: form-data; name=\"field\"\r\n\r\nv\u00e4lue\r\n--BND"
+                    + "\r\nContent-Disposition: form-data; name=\"upload\"; filename=\"" + Path.GetFileName(path) + "\"\r\n"
+                    + "Content-Type: application/octet-stream\r\n\r\n").Concat(file).Concat(Encoding.UTF8.GetBytes("\r\n--BND--")).ToArray();
                 Assert.Equal("multipart/form-data; boundary=BND", content.ContentType);
-                Assert.Equal(expected, Encoding.UTF8.GetString(content.Content));
+                Assert.Equal(expected, content.Content);
             }
             finally
             {

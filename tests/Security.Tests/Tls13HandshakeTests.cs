@@ -99,6 +99,7 @@ namespace Security.Tests
             Assert.False(rules.xbcba(mxtxm.qyine, mxtxm.qpruv, mdkdr.tkkjo));
             Assert.False(rules.xbcba(mxtxm.gogif, mxtxm.isbhg, mdkdr.tkkjo));
             Assert.True(rules.xbcba(mxtxm.qyine, mxtxm.lkqxx, mdkdr.tkkjo));
+            Assert.True(rules.xbcba(mxtxm.xhxdi, mxtxm.xhxdi, mdkdr.sqqzy));
             Assert.True(rules.pfuhw(new State(mxtxm.gogif), new State(mxtxm.isbhg), mdkdr.thajb));
             Assert.False(rules.pfuhw(new State(mxtxm.gogif), new State(mxtxm.isbhg), mdkdr.sqqzy));
             Assert.True(rules.srzyv(new State(mxtxm.sqbzo), new State(mxtxm.sbglh), new Message(mdkdr.svuwi)));

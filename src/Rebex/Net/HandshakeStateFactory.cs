@@ -241,9 +241,7 @@ namespace Rebex.Net
 		private HandshakeState CreateClientStartState(HandshakeState previousState, TlsServices services)
 		{
 			// -1 is passed as the connection id; CreateClientState sets the real one afterwards.
-			// The binder computer here always comes from the factory and ignores any per-call
-			// override.
-			return new ClientStartState(this, services.MessageParser.ValueOr(_messageParser), -1, new SystemClock(), services.HelloExtensionsProvider.ValueOr(_helloExtensionsProvider), services.TicketSecretsProvider.ValueOr(_ticketSecretsProvider), _pskBinderComputer);
+			return new ClientStartState(this, services.MessageParser.ValueOr(_messageParser), -1, new SystemClock(), services.HelloExtensionsProvider.ValueOr(_helloExtensionsProvider), services.TicketSecretsProvider.ValueOr(_ticketSecretsProvider), services.PskBinderComputer.ValueOr(_pskBinderComputer));
 		}
 
 		private HandshakeState CreateClientWaitServerHelloState(HandshakeState previousState, TlsServices services)

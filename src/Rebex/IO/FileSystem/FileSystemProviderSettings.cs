@@ -185,8 +185,11 @@ namespace Rebex.IO.FileSystem
             var changed = new SettingsHolder(original);
             changed = update(changed);
             // The predicate holds only while the stored holder is still the same object read at
-            // the start.
-            settings.twroj(changed, (stored, unused) => ReferenceEquals(stored, original));
+            // the start; otherwise another update came first and this one is made again on it.
+            if (!settings.twroj(changed, (stored, unused) => ReferenceEquals(stored, original)))
+            {
+                UpdateSettings(update);
+            }
         }
 
         /// <summary>
